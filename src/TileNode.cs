@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Base for grid tiles. Equality is by position, so two nodes on one tile compare equal.
+/// </summary>
+public abstract class TileNode
+{
+    public List<Agent> _presentAgents = new List<Agent>();
+
+    public GridManager _grid;
+    public Vector2 _position;
+
+    /// <summary>
+    /// Reads _position of both sides, so a null operand throws. Null checks here use "is null".
+    /// </summary>
+    public static bool operator ==(TileNode l, TileNode r)
+    {
+        return l._position == r._position;
+    }
+
+    public override bool Equals(object obj)
+    {
+        if (obj == null || !(obj is TileNode))
+            return false;
+        else
+            return _position == ((TileNode)obj)._position;
+    }
+
+    public override int GetHashCode()
+    {
+        return base.GetHashCode();
+    }
+
+    public static bool operator !=(TileNode lhs, TileNode rhs)
+    {
+        return !(lhs == rhs);
+    }
+
+}
