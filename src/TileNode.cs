@@ -12,10 +12,11 @@ public abstract class TileNode
     public Vector2 _position;
 
     /// <summary>
-    /// Reads _position of both sides, so a null operand throws. Null checks here use "is null".
+    /// Compares the positions of both sides; a null operand equals only null.
     /// </summary>
     public static bool operator ==(TileNode l, TileNode r)
     {
+        if (l is null || r is null) { return l is null && r is null; }
         return l._position == r._position;
     }
 
