@@ -29,6 +29,7 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             var copy = new GameObject(source.name + "(Clone)", false);
+            copy.components.Clear();
             foreach (Component component in source.components)
             {
                 var clone = (Component)component.MemberwiseClone();
