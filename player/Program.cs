@@ -5,8 +5,9 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// Hosts the scripts: registers the scenes, loads the menu and runs frames with Time.time in real
-/// seconds until Application.Quit, or until standard input ends where a scene reads it.
+/// Hosts the scripts: registers the scenes, loads the menu (or, with "samples", the samples scene)
+/// and runs frames with Time.time in real seconds until Application.Quit, or until standard input
+/// ends where a scene reads it.
 /// </summary>
 public static class Program
 {
@@ -21,7 +22,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Register();
-        PlayerLoop.LoadScene(0);
+        PlayerLoop.LoadScene(Array.IndexOf(args, "samples") >= 0 ? Scenes.Samples : 0);
         Stopwatch clock = Stopwatch.StartNew();
         object shownControls = null;
         string shownLabels = "";

@@ -2,15 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using TMPro;
+using TMPro.Examples;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The program's scenes, built in code in place of Unity's scene files: build index 0 is the
-/// settings menu and 1 the simulation. A console scene lists its controls, which the host works.
+/// settings menu and 1 the simulation; the samples scene, opened in place of the menu, stands for
+/// the sample scenes of the file browser and TextMeshPro. A console scene lists its controls, which
+/// the host works.
 /// </summary>
 public static class Scenes
 {
+    public const int Samples = 2;
+
     /// <summary>The controls of the loaded console scene, numbered from 1; null in the simulation.</summary>
     public static List<(string name, Action<float> use)> controls;
 
@@ -18,6 +24,7 @@ public static class Scenes
     {
         PlayerLoop.RegisterScene(0, BuildMenu);
         PlayerLoop.RegisterScene(1, BuildSimulation);
+        PlayerLoop.RegisterScene(Samples, BuildSamples);
     }
 
     /// <summary>Works one control: its number, and a value for a slider ("6 35").</summary>
@@ -41,13 +48,17 @@ public static class Scenes
             Console.WriteLine($"  {i + 1} {controls[i].name}");
     }
 
-    /// <summary>The texts of the scene's UI, one line an object.</summary>
+    /// <summary>The texts of the scene's UI, and the size of an image's texture, one line an object.</summary>
     public static void PrintTexts()
     {
         foreach (GameObject o in PlayerLoop.sceneObjects)
         {
             if (o.GetComponent<Text>() is Text text)
                 Console.WriteLine($"{o.name}: {text.text}");
+            if (o.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI textMesh)
+                Console.WriteLine($"{o.name}: {textMesh.text}");
+            if (o.GetComponent<RawImage>()?.texture is Texture texture)
+                Console.WriteLine($"{o.name}: texture {texture.width} x {texture.height}");
         }
     }
 
@@ -115,6 +126,48 @@ public static class Scenes
         Serialize(grid, "_cam", camera);
         Serialize(grid, "_gridTimer", PlayerLoop.Prefab("GridTimer").AddComponent<GridTimer>());
         Serialize(grid, "_gridAgentCountField", PlayerLoop.Prefab("AgentCountField").AddComponent<AgentCountField>());
+    }
+
+    private static void BuildSamples()
+    {
+        var openImage = new GameObject("CanvasSampleOpenFileImage");
+        var openImageButton = openImage.AddComponent<Button>();
+        openImage.AddComponent<CanvasSampleOpenFileImage>().output = openImage.AddComponent<RawImage>();
+        var openText = new GameObject("CanvasSampleOpenFileText");
+        var openTextButton = openText.AddComponent<Button>();
+        openText.AddComponent<CanvasSampleOpenFileText>().output = openText.AddComponent<Text>();
+        var openTexts = new GameObject("CanvasSampleOpenFileTextMultiple");
+        var openTextsButton = openTexts.AddComponent<Button>();
+        openTexts.AddComponent<CanvasSampleOpenFileTextMultiple>().output = openTexts.AddComponent<Text>();
+        var saveImage = new GameObject("CanvasSampleSaveFileImage");
+        var saveImageButton = saveImage.AddComponent<Button>();
+        saveImage.AddComponent<CanvasSampleSaveFileImage>().output = saveImage.AddComponent<Text>();
+        var saveText = new GameObject("CanvasSampleSaveFileText");
+        var saveTextButton = saveText.AddComponent<Button>();
+        saveText.AddComponent<CanvasSampleSaveFileText>().output = saveText.AddComponent<Text>();
+
+        var dropdown = new GameObject("Dropdown").AddComponent<TMP_Dropdown>();
+        var dropdownWithPlaceholder = new GameObject("Dropdown with placeholder").AddComponent<TMP_Dropdown>();
+        dropdownWithPlaceholder.value = -1;
+        var dropdownSample = new GameObject("DropdownSample");
+        var sample = dropdownSample.AddComponent<DropdownSample>();
+        Serialize(sample, "text", dropdownSample.AddComponent<TextMeshProUGUI>());
+        Serialize(sample, "dropdownWithoutPlaceholder", dropdown);
+        Serialize(sample, "dropdownWithPlaceholder", dropdownWithPlaceholder);
+        var dropdownButton = dropdownSample.AddComponent<Button>();
+        dropdownButton.onClick.AddListener(sample.OnButtonClick);
+
+        controls = new List<(string, Action<float>)>
+        {
+            ("Open an image (.png)", v => openImageButton.onClick.Invoke()),
+            ("Open a text file", v => openTextButton.onClick.Invoke()),
+            ("Open several files", v => openTextsButton.onClick.Invoke()),
+            ("Save the red image", v => saveImageButton.onClick.Invoke()),
+            ("Save the sample text", v => saveTextButton.onClick.Invoke()),
+            ("Dropdown button", v => dropdownButton.onClick.Invoke()),
+            ("Dropdown (a value)", v => dropdown.value = (int)v),
+            ("Dropdown with placeholder (a value)", v => dropdownWithPlaceholder.value = (int)v),
+        };
     }
 
     /// <summary>Sets a serialized private field, as Unity's scene loader does.</summary>

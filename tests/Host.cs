@@ -12,8 +12,8 @@ internal class Host
     public readonly string dir = Directory.CreateTempSubdirectory().FullName;
     public readonly StringWriter log = new StringWriter();
 
-    /// <summary>A fresh program: no file picked, no delay, no social law, the menu loaded.</summary>
-    public Host()
+    /// <summary>A fresh program: no file picked, no delay, no social law, the scene loaded.</summary>
+    public Host(int scene = 0)
     {
         foreach (PropertyInfo path in typeof(FileManager).GetProperties(BindingFlags.Static | BindingFlags.Public))
             path.SetValue(null, null);
@@ -24,7 +24,7 @@ internal class Host
         Time.time = 0;
         Console.SetOut(log);
         Scenes.Register();
-        PlayerLoop.LoadScene(0);
+        PlayerLoop.LoadScene(scene);
         PlayerLoop.Frame();
     }
 
@@ -35,7 +35,7 @@ internal class Host
         return path;
     }
 
-    /// <summary>Works a menu control, answering its dialog if it opens one, then runs a frame.</summary>
+    /// <summary>Works a control, answering its dialog if it opens one, then runs a frame.</summary>
     public void Control(string control, string answer = "")
     {
         Console.SetIn(new StringReader(answer + "\n"));
