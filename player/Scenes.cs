@@ -130,21 +130,11 @@ public static class Scenes
 
     private static void BuildSamples()
     {
-        var openImage = new GameObject("CanvasSampleOpenFileImage");
-        var openImageButton = openImage.AddComponent<Button>();
-        openImage.AddComponent<CanvasSampleOpenFileImage>().output = openImage.AddComponent<RawImage>();
-        var openText = new GameObject("CanvasSampleOpenFileText");
-        var openTextButton = openText.AddComponent<Button>();
-        openText.AddComponent<CanvasSampleOpenFileText>().output = openText.AddComponent<Text>();
-        var openTexts = new GameObject("CanvasSampleOpenFileTextMultiple");
-        var openTextsButton = openTexts.AddComponent<Button>();
-        openTexts.AddComponent<CanvasSampleOpenFileTextMultiple>().output = openTexts.AddComponent<Text>();
-        var saveImage = new GameObject("CanvasSampleSaveFileImage");
-        var saveImageButton = saveImage.AddComponent<Button>();
-        saveImage.AddComponent<CanvasSampleSaveFileImage>().output = saveImage.AddComponent<Text>();
-        var saveText = new GameObject("CanvasSampleSaveFileText");
-        var saveTextButton = saveText.AddComponent<Button>();
-        saveText.AddComponent<CanvasSampleSaveFileText>().output = saveText.AddComponent<Text>();
+        Button openImage = CanvasSample<CanvasSampleOpenFileImage, RawImage>();
+        Button openText = CanvasSample<CanvasSampleOpenFileText, Text>();
+        Button openTexts = CanvasSample<CanvasSampleOpenFileTextMultiple, Text>();
+        Button saveImage = CanvasSample<CanvasSampleSaveFileImage, Text>();
+        Button saveText = CanvasSample<CanvasSampleSaveFileText, Text>();
 
         var dropdown = new GameObject("Dropdown").AddComponent<TMP_Dropdown>();
         var dropdownWithPlaceholder = new GameObject("Dropdown with placeholder").AddComponent<TMP_Dropdown>();
@@ -159,20 +149,29 @@ public static class Scenes
 
         controls = new List<(string, Action<float>)>
         {
-            ("Open an image (.png)", v => openImageButton.onClick.Invoke()),
-            ("Open a text file", v => openTextButton.onClick.Invoke()),
-            ("Open several files", v => openTextsButton.onClick.Invoke()),
-            ("Save the red image", v => saveImageButton.onClick.Invoke()),
-            ("Save the sample text", v => saveTextButton.onClick.Invoke()),
+            ("Open an image (.png)", v => openImage.onClick.Invoke()),
+            ("Open a text file", v => openText.onClick.Invoke()),
+            ("Open several files", v => openTexts.onClick.Invoke()),
+            ("Save the red image", v => saveImage.onClick.Invoke()),
+            ("Save the sample text", v => saveText.onClick.Invoke()),
             ("Dropdown button", v => dropdownButton.onClick.Invoke()),
             ("Dropdown (a value)", v => dropdown.value = (int)v),
             ("Dropdown with placeholder (a value)", v => dropdownWithPlaceholder.value = (int)v),
         };
     }
 
-    /// <summary>Sets a serialized private field, as Unity's scene loader does.</summary>
+    /// <summary>A canvas sample on an object with its Button and its output; returns the Button.</summary>
+    private static Button CanvasSample<TSample, TOutput>() where TSample : Component, new() where TOutput : Component, new()
+    {
+        var sample = new GameObject(typeof(TSample).Name);
+        Button button = sample.AddComponent<Button>();
+        Serialize(sample.AddComponent<TSample>(), "output", sample.AddComponent<TOutput>());
+        return button;
+    }
+
+    /// <summary>Sets a serialized field, as Unity's scene loader does.</summary>
     private static void Serialize(object component, string field, object value)
     {
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
     }
 }

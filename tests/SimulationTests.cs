@@ -150,7 +150,7 @@ public class SimulationTests
         Input.mousePosition = new Vector3(200, 150);
         PlayerLoop.Frame();
         Input.SetMouseButton(1, false);
-        Assert.Equal(start - new Vector3(100, 50) * unitsPerPixel, camera.transform.position);
+        Assert.Equal(start - new Vector3(100 * unitsPerPixel, 50 * unitsPerPixel), camera.transform.position);
 
         float size = camera.orthographicSize;
         Input.TurnWheel(0.1f);

@@ -43,8 +43,9 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float unitsPerPixel = 2 * orthographicSize / Screen.height;
-            Vector3 fromCentre = new Vector3(position.x - Screen.width / 2f, position.y - Screen.height / 2f, position.z / unitsPerPixel);
-            return transform.position + fromCentre * unitsPerPixel;
+            Vector3 camera = transform.position;
+            return new Vector3(camera.x + (position.x - Screen.width / 2f) * unitsPerPixel,
+                camera.y + (position.y - Screen.height / 2f) * unitsPerPixel, camera.z + position.z);
         }
     }
 
@@ -70,8 +71,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) => _pixels[y * width + x] = color;
 
-        public Color GetPixel(int x, int y) => _pixels[y * width + x];
-
         /// <summary>Unity uploads the pixels to the GPU here; there is none.</summary>
         public void Apply() { }
 
@@ -82,7 +81,7 @@ namespace UnityEngine
             {
                 for (int y = 0; y < height; y++)
                 {
-                    Color c = GetPixel(x, y);
+                    Color c = _pixels[y * width + x];
                     builder.SetPixel(new Pixel(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a), false), x, height - 1 - y);
                 }
             }
