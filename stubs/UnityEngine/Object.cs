@@ -29,7 +29,7 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
             var copy = new GameObject(source.name + "(Clone)", false);
-            copy.components.Clear();
+            copy.components.Clear(); // the copy takes a copy of the original's Transform in place of its own
             foreach (Component component in source.components)
             {
                 var clone = (Component)component.MemberwiseClone();
