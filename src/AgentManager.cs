@@ -253,11 +253,10 @@ public class AgentManager : MonoBehaviour
             var paths = pathsReader.readPaths(pathsFileName, agentsCount);
             try
             {
-                // If the file has fewer paths than agents, the error stops the loop and the
-                // remaining agents keep no path.
+                // Agent ids are scenario lines, so a skipped task leaves its path unused.
                 for (int i = 0; i < _agents.Count; i++)
                 {
-                    _agents[i].SetPathToTarget(paths[i]);
+                    _agents[i].SetPathToTarget(paths[_agents[i]._id]);
                 }
             }
             catch (ArgumentOutOfRangeException)

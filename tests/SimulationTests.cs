@@ -45,6 +45,19 @@ public class SimulationTests
     }
 
     [Fact]
+    public void APathFromTheFileStaysWithItsLineWhenAnEarlierTaskIsSkipped()
+    {
+        var host = new Host();
+        string map = host.Write("m.map", "type octile\nheight 1\nwidth 5\nmap\n@....\n");
+        string scenario = host.Write("m.scen", "version 1\n0\tm.map\t5\t1\t0\t0\t4\t0\t4\n0\tm.map\t5\t1\t1\t0\t4\t0\t3\n");
+        host.Control("4", host.Write("paths.txt", "(0,0)(0,1)(0,2)(0,3)(0,4)\n(0,1)(0,1)(0,2)(0,3)(0,4)\n"));
+        host.Start(map, scenario, 2);
+
+        Assert.Equal(4, TimesToFinish(host.Results())[1]);
+        Assert.DoesNotContain("Wrong path", host.log.ToString());
+    }
+
+    [Fact]
     public void ASwapAndASharedTileAreCollisions()
     {
         var host = new Host();
