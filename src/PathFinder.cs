@@ -56,19 +56,26 @@ public class PathFinder
                     gScore[edge._exit] = tentative_gScore;
                     fScore[edge._exit] = tentative_gScore + hScore1(edge._exit, end);
                     bool exists = false;
+                    Node queuedNode = null;
                     // Linear scan of the queue so a tile already waiting is not enqueued a second
-                    // time.
+                    // time, but queued again with its lower priority.
                     foreach (var openSetNode in openSet.UnorderedItems)
                     {
                         if (openSetNode.Item1._current == edge._exit)
                         {
                             exists = true;
+                            queuedNode = openSetNode.Item1;
                         }
                     }
                     if (!exists)
                     {
                         Node nextNode = new Node(edge._exit);
                         openSet.Enqueue(nextNode, nextNode._f);
+                    }
+                    else
+                    {
+                        openSet.Remove(queuedNode, out _, out _);
+                        openSet.Enqueue(queuedNode, queuedNode._f);
                     }
                 }
             }

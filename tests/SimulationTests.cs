@@ -29,6 +29,16 @@ public class SimulationTests
     }
 
     [Fact]
+    public void APlannedPathIsAShortestOneWhenATileIsReachedAgainMoreCheaply()
+    {
+        var host = new Host();
+        string map = host.Write("m.map", "type octile\nheight 5\nwidth 7\nmap\n@......\n..@..@.\n....@..\n.@@.@..\n@@@....\n");
+        host.Start(map, host.Write("m.scen", "version 1\n0\tm.map\t7\t5\t1\t1\t6\t2\t8\n"), 1);
+
+        Assert.Equal(8, TimesToFinish(host.Results())[0]);
+    }
+
+    [Fact]
     public void AValidPathFromTheFileIsFollowedAndABrokenOneIsPlannedAgain()
     {
         var host = new Host();
