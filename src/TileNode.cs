@@ -30,7 +30,8 @@ public abstract class TileNode
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        // From the position, like Equals, so equal nodes find each other in a set or dictionary.
+        return _position.GetHashCode();
     }
 
     public static bool operator !=(TileNode lhs, TileNode rhs)
