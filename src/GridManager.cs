@@ -46,6 +46,7 @@ public class GridManager : MonoBehaviour
     private int _agentCount; // a number of agents to be tested
     private int _agentVisibilityRange;
     private bool _paused;
+    private bool _finished;
 
     private List<AgentCollision> _collisionList = new List<AgentCollision>();
     private SocialLaws _socialRules = new SocialLaws();
@@ -170,11 +171,14 @@ public class GridManager : MonoBehaviour
 
     private void DoUpdate()
     {
+        // Once the results are written, a resume or a single step does nothing more.
+        if (_finished) { return; }
         // True once the run is over; results are written and the timer is stopped.
         if (_agentManager.UpdateAgents())
         {
             _agentManager.PrintResults(_outputFileName, _collisionList);
             nextActionTime = Single.MaxValue;
+            _finished = true;
         }
         else
         {
