@@ -186,9 +186,9 @@ public class SocialLaws
         public List<Rule> rules = new List<Rule>();
         public List<OrderProb> ordersDistribution = new List<OrderProb>();
         /// <summary>
-        /// Each law draws from its own generator.
+        /// All laws draw from one generator, so laws made in the same moment don't share a seed.
         /// </summary>
-        private System.Random random = new System.Random();
+        private static System.Random random = new System.Random();
 
         public SocialLaw(List<Rule> rules, List<OrderProb> ordersDistribution)
         {
