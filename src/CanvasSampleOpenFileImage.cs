@@ -37,8 +37,10 @@ public class CanvasSampleOpenFileImage : MonoBehaviour, IPointerDownHandler
 	private IEnumerator OutputRoutine(string url)
 	{
 		// Resumes after the load finishes, so the texture is ready.
-		var loader = new WWW(url);
-		yield return loader;
-		output.texture = loader.texture;
+		using (var loader = new WWW(url))
+		{
+			yield return loader;
+			output.texture = loader.texture;
+		}
 	}
 }

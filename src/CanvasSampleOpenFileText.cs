@@ -32,9 +32,11 @@ public class CanvasSampleOpenFileText : MonoBehaviour, IPointerDownHandler
 
 	private IEnumerator OutputRoutine(string url)
 	{
-		var loader = new WWW(url);
-		// Resumes after the load finishes, so the text is ready.
-		yield return loader;
-		output.text = loader.text;
+		using (var loader = new WWW(url))
+		{
+			// Resumes after the load finishes, so the text is ready.
+			yield return loader;
+			output.text = loader.text;
+		}
 	}
 }

@@ -43,9 +43,11 @@ public class CanvasSampleOpenFileTextMultiple : MonoBehaviour, IPointerDownHandl
 		// Texts are joined with no separator. The output changes only after every file has loaded.
 		for (int i = 0; i < urlArr.Length; ++i)
 		{
-			var loader = new WWW(urlArr[i]);
-			yield return loader;
-			outputText += loader.text;
+			using (var loader = new WWW(urlArr[i]))
+			{
+				yield return loader;
+				outputText += loader.text;
+			}
 		}
 		output.text = outputText;
 	}

@@ -107,7 +107,7 @@ namespace UnityEngine
     }
 
     /// <summary>Loads a file:// URL at once.</summary>
-    public class WWW
+    public class WWW : System.IDisposable
     {
         private readonly byte[] _bytes;
 
@@ -119,6 +119,9 @@ namespace UnityEngine
         public string text => Encoding.UTF8.GetString(_bytes);
 
         public Texture2D texture => Texture2D.Decode(_bytes);
+
+        /// <summary>The file is read whole at the start, so there is nothing left to release.</summary>
+        public void Dispose() { }
     }
 
     public class GUIStyleState
