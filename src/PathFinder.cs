@@ -23,7 +23,7 @@ public class PathFinder
         // Static so Node._f can read it. It is replaced on every search, so the priorities always
         // come from the current search.
         fScore = new Dictionary<PassableTileNode, float>();
-        fScore[start] = hScore1(start, end);
+        fScore[start] = hScore(start, end);
         Node startNode = new Node(start);
         openSet.Enqueue(startNode, startNode._f);
 
@@ -54,7 +54,7 @@ public class PathFinder
                     // going to the neighbour was better
                     cameFrom[edge._exit] = current;
                     gScore[edge._exit] = tentative_gScore;
-                    fScore[edge._exit] = tentative_gScore + hScore1(edge._exit, end);
+                    fScore[edge._exit] = tentative_gScore + hScore(edge._exit, end);
                     bool exists = false;
                     Node queuedNode = null;
                     // Linear scan of the queue so a tile already waiting is not enqueued a second
@@ -110,7 +110,7 @@ public class PathFinder
     /// <summary>
     /// Example: (1,2) to (4,0) gives 3 + 2 = 5.
     /// </summary>
-    private float hScore1(PassableTileNode start, PassableTileNode end)
+    private float hScore(PassableTileNode start, PassableTileNode end)
     {
         return Mathf.Abs(start._position.x - end._position.x) + Mathf.Abs(start._position.y - end._position.y);
     }
