@@ -219,7 +219,7 @@ public class GridManager : MonoBehaviour
         CreateEdges(_passableTiles);
 
         // Set the camera position and size according to the grid size
-        SetCameraPositon(_transform, _width, _height);
+        SetCameraPosition(_transform, _width, _height);
         SetCameraSize(_cam, _width, _height);
     }
 
@@ -278,15 +278,15 @@ public class GridManager : MonoBehaviour
         // Runs after every tile exists, so each tile can find all its neighbours.
         foreach ((Vector2 key, PassableTileNode value) in passableTiles)
         {
-            value.FindNeigbours();
+            value.FindNeighbours();
         }
     }
 
-    private void SetCameraPositon(Transform trasform1, int width, int height)
+    private void SetCameraPosition(Transform cameraTransform, int width, int height)
     {
         // Centres the camera on the grid: a 32 x 32 map gives (15.5, -15.5). z = -10 keeps the
         // camera in front of the tiles.
-        trasform1.transform.position = new Vector3(width / 2f - 0.5f, -(height / 2f - 0.5f), -10);
+        cameraTransform.transform.position = new Vector3(width / 2f - 0.5f, -(height / 2f - 0.5f), -10);
     }
 
     private void SetCameraSize(Camera cam, int width, int height)

@@ -15,14 +15,14 @@ public class PassableTileNode : TileNode
         _passableSquare = s;
         _position = pos;
         _grid = grid;
-        IniticilizeMovements();
+        InitializeMovements();
     }
 
     /// <summary>
     /// Adds an edge to each passable orthogonal neighbour. Call it once all tiles exist; each call
     /// appends, so calling it again duplicates edges.
     /// </summary>
-    public void FindNeigbours()
+    public void FindNeighbours()
     {
         foreach (Vector2 move in _possibleMovements)
         {
@@ -37,7 +37,7 @@ public class PassableTileNode : TileNode
     /// <summary>
     /// Edges are added in this order: up, right, down, left.
     /// </summary>
-    private void IniticilizeMovements()
+    private void InitializeMovements()
     {
         _possibleMovements = new List<Vector2>()
             {
