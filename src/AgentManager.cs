@@ -28,18 +28,18 @@ public class AgentManager : MonoBehaviour
     public void GenerateAgents(GridManager grid, int agentsCount, string scenarioName, int agentVisibilityRange, string pathsFileName)
     {
         AgentTasksReader taskReader = new AgentTasksReader();
-        bool flag;
+        bool tasksRead;
         // A path chosen through the file dialog takes precedence over the bundled scenario name.
         if (FileManager.scenarioFilePath != null && FileManager.scenarioFilePath != "")
         {
-            flag = taskReader.readBenchmarkAgentsTasks(FileManager.scenarioFilePath, agentsCount);
+            tasksRead = taskReader.readBenchmarkAgentsTasks(FileManager.scenarioFilePath, agentsCount);
         }
         else
         {
-            flag = taskReader.readBenchmarkAgentsTasks("Assets/Resources/mapf-scen/" + scenarioName, agentsCount);
+            tasksRead = taskReader.readBenchmarkAgentsTasks("Assets/Resources/mapf-scen/" + scenarioName, agentsCount);
         }
         // No agents are created if the scenario could not be read in full.
-        if (!flag) { return; }
+        if (!tasksRead) { return; }
 
         CreateAgents(agentsCount, taskReader._agentsPos, agentVisibilityRange, grid);
 
