@@ -81,7 +81,7 @@ public class PathsReader
         while (char.IsNumber(path[index]))
         {
             char c = path[index];
-            int digit = (int)(c - '0');
+            int digit = c - '0';
             result = result * 10 + digit;
             index++;
         }

@@ -155,7 +155,7 @@ public class SocialLaws
         while (char.IsNumber(line[index]))
         {
             char c = line[index];
-            int digit = (int)(c - '0');
+            int digit = c - '0';
             result = result * 10 + digit;
             index++;
         }
