@@ -133,25 +133,25 @@ public class CollisionAvoidanceSystem
         {
             bool match = true;
 
-            foreach (SocialLaws.SocialLaw.Rule pass in socialLaw.rules)
+            foreach (SocialLaws.SocialLaw.Rule rule in socialLaw.rules)
             {
-                switch (pass.state)
+                switch (rule.state)
                 { 
                     case SocialLaws.SocialLaw.State.Agent:
                         // Off-grid (null) and obstacle tiles never count as holding an agent.
-                        match &= area[pass.position] is PassableTileNode passable1 ? passable1._presentAgents.Count > 0 : false;
+                        match &= area[rule.position] is PassableTileNode passable1 ? passable1._presentAgents.Count > 0 : false;
                         break;
                     case SocialLaws.SocialLaw.State.Obstacle:
                         // Off-grid positions count as obstacles.
-                        match &= area[pass.position] is ObstacleTileNode || area[pass.position] == null;
+                        match &= area[rule.position] is ObstacleTileNode || area[rule.position] == null;
                         break;
                     case SocialLaws.SocialLaw.State.NotAgent:
                         // A tile that is not passable leaves match unchanged, so obstacles and
                         // off-grid tiles satisfy NotAgent.
-                        match &= area[pass.position] is PassableTileNode passable2 ? passable2._presentAgents.Count == 0 : match;
+                        match &= area[rule.position] is PassableTileNode passable2 ? passable2._presentAgents.Count == 0 : match;
                         break;
                     case SocialLaws.SocialLaw.State.Passable:
-                        match &= area[pass.position] is PassableTileNode;
+                        match &= area[rule.position] is PassableTileNode;
                         break;
                     default:
                         // An unknown state ends the whole search, so later rules are not tried.
@@ -161,8 +161,7 @@ public class CollisionAvoidanceSystem
             }
             if (match)
             {
-                SocialLaws.SocialLaw.Order order = socialLaw.getOrder();
-                switch (order)
+                switch (socialLaw.getOrder())
                 {
                     case SocialLaws.SocialLaw.Order.Stay:
                         nextEdge = null;
@@ -223,8 +222,7 @@ public class CollisionAvoidanceSystem
                         nextEdge = null;
                         break;
                 }
-                int ruleNumber = socialRuleNumber + 1;
-                Debug.Log($"SL T{agent._steps:000} A{agent._id:00} N{ruleNumber:00} " +
+                Debug.Log($"SL T{agent._steps:000} A{agent._id:00} N{socialRuleNumber + 1:00} " +
                     $"P[{((PassableTileNode)area[0])._position.x},{((PassableTileNode)area[0])._position.y}]");
                 SocialLaws._socialRulesStat.Add(new SocialLaws.SocialLawStat(socialRuleNumber + 1, agent._steps, (PassableTileNode)area[0]));
                 return true;
