@@ -296,7 +296,7 @@ public class AgentManager : MonoBehaviour
                         _edgeCollisions.Add(new AgentCollision(new List<Agent> { agent1, agent2 }, agent1._currentPosition));
                         Debug.Log(string.Format("CL T{0:000} A{1:00} ", agent1._steps, agent1._id)
                                 + string.Format("A{0:00} ", agent2._id)
-                                + string.Format($"E[{agent1._nextStep._entry._position.x},{agent1._nextStep._entry._position.y}]<->[{agent1._nextStep._exit._position.x},{agent1._nextStep._exit._position.y}]"));
+                                + $"E[{agent1._nextStep._entry._position.x},{agent1._nextStep._entry._position.y}]<->[{agent1._nextStep._exit._position.x},{agent1._nextStep._exit._position.y}]");
                     }
                 }
             }
